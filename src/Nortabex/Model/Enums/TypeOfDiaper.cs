@@ -1,0 +1,8 @@
+namespace Nortabex.Model.Enums
+{
+    public enum TypeOfDiaper
+    {
+        cloth,
+        disposable
+    }
+}

@@ -1,0 +1,9 @@
+namespace Nortabex.Model.Enums
+{
+    public enum TypeOfTimer
+    {
+        day,
+        night,
+        potty
+    }
+}

@@ -1,0 +1,11 @@
+namespace Nortabex
+{
+    internal enum AvailablePeriods
+    {
+        Day,
+        Week,
+        Month,
+        Year,
+        Alltime
+    }
+}

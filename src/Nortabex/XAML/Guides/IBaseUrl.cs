@@ -1,0 +1,7 @@
+namespace Nortabex.XAML.Guides
+{
+    public interface IBaseUrl
+    {
+        string Get();
+    }
+}
