@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Nortabex.Lang;
-using DatabaseService = Nortabex.Services.DatabaseService;
+using DatabaseService = Nortabex.DatabaseService;
 using Nortabex.Model;
 using Xamarin.Essentials;
 using Nortabex.XAML.ChildAndWashMachine;

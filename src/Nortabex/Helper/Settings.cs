@@ -53,6 +53,20 @@ namespace Nortabex.Helper
             }
         }
 
+        private const string SeenTipsKey = "seen_tips_key";
+        private static readonly string SeenTipsDefault = "";
+        public static string SeenTips
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault(SeenTipsKey, SeenTipsDefault);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue(SeenTipsKey, value);
+            }
+        }
+
 
 
         #endregion

@@ -3,7 +3,7 @@ using Nortabex.Helper;
 using Nortabex.Model;
 using Nortabex.Model.Enums;
 using Nortabex.Model.Notifications;
-using DatabaseService;
+using static Nortabex.DatabaseService;
 using Plugin.Media.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -409,7 +409,7 @@ namespace Nortabex.XAML.ChildAndWashMachine
 
             if (await DisplayAlert(Lang.Lang.removePhotoWarning, "", Lang.Lang.removePhotoWarningYes, Lang.Lang.removePhotoWarningNo))
             {
-                await ImageManipulation.SaveImageFile(null, child);
+                await ImageManipulation.SaveImageFile((MediaFile)null, child);
                 await DisplayImage();
                 Device.BeginInvokeOnMainThread(() =>
                 {

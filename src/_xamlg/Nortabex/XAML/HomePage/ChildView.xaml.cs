@@ -5,7 +5,7 @@ using Nortabex.Helper;
 using Nortabex.Lang;
 using Nortabex.Model;
 using Nortabex.Model.Enums;
-using DatabaseService;
+using static Nortabex.DatabaseService;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
