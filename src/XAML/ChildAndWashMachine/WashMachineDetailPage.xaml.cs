@@ -87,6 +87,7 @@ namespace Nortabex.XAML.ChildAndWashMachine
         async void DoneClicked(object sender, EventArgs e)
         {
             washMachineTimer.Created = washMachineTimer.Created.Date + ReminderTimePicker.Time;
+            washMachineTimer.EstimatedTimeOfCompletion = washMachineTimer.Created.AddSeconds(washMachineTimer.Periodicity);
             await DatabaseService.WashMachineTimersDatabase.SaveWashMachineTimerAsync(washMachineTimer);
             await NotificationService.RescheduleNotifications();
             await Navigation.PopToRootAsync();

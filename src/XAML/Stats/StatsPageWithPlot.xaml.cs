@@ -203,7 +203,7 @@ namespace Nortabex
                     plot = BarPlot.GetBarPlot(weekPeriodTitle, weekPeriodTimers);
                     break;
                 case AvailablePeriods.Month:
-                    String monthPeriodTitle = Lang.Lang.weekPeriodPlotTitle;
+                    String monthPeriodTitle = Lang.Lang.monthPeriodPlotTitle;
                     var monthPeriodTimers = await BarPlot.GetMonthlyData(
                             DatabaseService.DiaperTimersDatabase.GetDiaperTimers(), 12, selectedChildId
                         );
