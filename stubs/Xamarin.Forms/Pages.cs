@@ -90,8 +90,6 @@ namespace Xamarin.Forms
 
         public Page CurrentPage => stack.Last();
 
-        public Page RootPage => stack[0];
-
         public override IEnumerable<Element> LogicalChildren => stack;
 
         public override void SendAppearing() => CurrentPage.SendAppearing();
@@ -195,8 +193,6 @@ namespace Xamarin.Forms
     public enum WebNavigationResult
     {
         Success,
-        Cancel,
-        Timeout,
         Failure
     }
 
