@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
@@ -304,7 +305,18 @@ namespace Xamarin.Forms
 
         public string Title { get; set; }
         public Color TitleColor { get; set; }
-        public IList ItemsSource { get; set; }
+        IList itemsSource;
+
+        public IList ItemsSource
+        {
+            get { return itemsSource; }
+            set
+            {
+                itemsSource = value;
+                if (value is INotifyCollectionChanged changing)
+                    changing.CollectionChanged += (s, e) => SelectedIndex = Math.Min(SelectedIndex, itemsSource.Count - 1);
+            }
+        }
         public Binding ItemDisplayBinding { get; set; }
 
         public event EventHandler SelectedIndexChanged;
