@@ -96,6 +96,9 @@ namespace Device
                     else
                         Settle(button.SendClicked);
                     break;
+                case "type" or "pick" or "date" or "time" when control is VisualElement { IsEnabled: false }:
+                    output.WriteLine("that control is disabled");
+                    break;
                 case "tap" when control is View view && view.GestureRecognizers.Count > 0:
                     Settle(() => view.GestureRecognizers.ToList().ForEach(g => g.SendTapped(view)));
                     break;

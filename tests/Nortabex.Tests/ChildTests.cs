@@ -76,12 +76,12 @@ namespace Nortabex.Tests
             Tap("Emma");
             Assert.IsType<ChildDetailPage>(Phone.VisiblePage);
 
-            Do($"type {Find("entry:")} Emma Rose");
-            Do($"date {Find("date:")} 2024-04-06");
             Tap("<" + Lang.Lang.changePhotoTextChildDetailPage + ">", Photo(9));
             Assert.True(File.Exists(DatabaseService.ChildrenDatabase.GetChildAsync(emma.ID).Result.PathToImage));
             Tap("<" + Lang.Lang.removePhotoButton + ">", "Yes");
             Assert.Equal("", DatabaseService.ChildrenDatabase.GetChildAsync(emma.ID).Result.PathToImage);
+            Do($"type {Find("entry:")} Emma Rose");
+            Do($"date {Find("date:")} 2024-04-06");
             Tap("<" + Lang.Lang.onetimeAddChildTypeOfDiaperPage + ">");
             Do("tap " + System.Text.RegularExpressions.Regex.Match(Screen, @"\[(\d+)\] <->").Groups[1].Value);
             Tap("<" + Lang.Lang.nightAddChildSelectTimerPage + ">");
@@ -95,6 +95,7 @@ namespace Nortabex.Tests
             var night = Timers().Single(t => t.Done == DateTime.MinValue);
             Assert.Equal((TypeOfTimer.night, 21600.0), (night.TimerType, night.Periodicity));
             AssertNotificationsMatchRunningTimers();
+            Assert.Contains(Notifications(), n => n.Body.Contains("Emma Rose") && n.Title == Lang.Lang.diaperTitleNotification);
         }
 
         [Fact]

@@ -307,11 +307,11 @@ namespace Nortabex.XAML.ChildAndWashMachine
 
         private async void DoneButtonClicked(object sender, EventArgs e)
         {
+            await DatabaseService.ChildrenDatabase.SaveChildAsync(child);
+
             await ChangeDiaperTimer(activateDayTimer, child.DayInterval, Model.Enums.TypeOfTimer.day);
             await ChangeDiaperTimer(activateNightTimer, child.NightInterval, Model.Enums.TypeOfTimer.night);
             await ChangeDiaperTimer(activatePottyTimer, child.PottyInterval, Model.Enums.TypeOfTimer.potty);
-
-            await DatabaseService.ChildrenDatabase.SaveChildAsync(child);
 
             var washMachineTimer = await DatabaseService.WashMachineTimersDatabase.GetActiveWashMachineTimerAsync();
 
