@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Nortabex.Model.Enums;
 using Nortabex.XAML.ChildAndWashMachine;
+using StandIn;
 using Xunit;
 
 namespace Nortabex.Tests
@@ -85,6 +86,7 @@ namespace Nortabex.Tests
             Tap("<" + Lang.Lang.onetimeAddChildTypeOfDiaperPage + ">");
             Do("tap " + System.Text.RegularExpressions.Regex.Match(Screen, @"\[(\d+)\] <->").Groups[1].Value);
             Tap("<" + Lang.Lang.nightAddChildSelectTimerPage + ">");
+            UiThread.Current.Run(() => Phone.VisiblePage.SendAppearing()); // as on coming back from the photo picker
             Tap("<" + Lang.Lang.doneButtonAddChildSelectTimerPage + ">");
 
             Assert.IsType<SettingsPage>(Phone.VisiblePage);

@@ -3,6 +3,7 @@ using System.Linq;
 using Nortabex.Helper;
 using Nortabex.Model;
 using Nortabex.Model.Enums;
+using StandIn;
 using Xunit;
 
 namespace Nortabex.Tests
@@ -32,6 +33,11 @@ namespace Nortabex.Tests
             Assert.Contains(string.Format(Lang.Lang.startedAt, DateTime.Now.AddMinutes(-61).ToString("HH:mm")), Screen);
             Assert.Contains(Lang.Lang.noTimersToShowChild, Screen.Substring(Screen.IndexOf("Ann")));
             Assert.Contains(string.Format(Lang.Lang.laundryFormatTimeIn, "22 h 59 min"), Screen);
+
+            long timers = System.Threading.Timer.ActiveCount;
+            for (int i = 0; i < 3; i++)
+                UiThread.Current.Run(() => Phone.VisiblePage.SendAppearing());
+            Assert.True(System.Threading.Timer.ActiveCount < timers + 3, "each appearance of Home starts one more reload timer");
         }
 
         [Fact]

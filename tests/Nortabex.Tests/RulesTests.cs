@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Nortabex.Helper;
 using Nortabex.Model;
 using Nortabex.Model.Enums;
 using Nortabex.Model.Notifications;
 using Plugin.LocalNotifications;
+using StandIn;
 using Xunit;
 
 namespace Nortabex.Tests
@@ -81,6 +83,18 @@ namespace Nortabex.Tests
             Assert.Equal(new[] { Lang.Lang.pottyTitleNotification, Lang.Lang.diaperTitleNotification, Lang.Lang.laundryTitleNotification }, Notifications().Select(n => n.Title));
             Assert.Equal(string.Format(Lang.Lang.diaperMessageNotification, "Emma"), Notifications()[1].Body);
             AssertNotificationsMatchRunningTimers();
+
+            var ui = new UiThread();
+            var both = new TaskCompletionSource<Task>();
+            ui.Post(_ => both.SetResult(Task.WhenAll(NotificationService.RescheduleNotifications(), NotificationService.RescheduleNotifications())), null);
+            Assert.True(both.Task.Wait(5000) && both.Task.Result.Wait(5000), "two reschedules on the UI thread wait for each other forever");
+            AssertNotificationsMatchRunningTimers();
+
+            DatabaseService.ChildrenDatabase.GetChildrenDB().DeleteAsync(c => c.ID == emma.ID).Wait();
+            Assert.ThrowsAny<Exception>(() => NotificationService.RescheduleNotifications().Wait());
+            Timers().ForEach(t => { t.Done = DateTime.Now; t.SaveTimerNoReschedule().Wait(); });
+            Assert.True(Task.Run(NotificationService.RescheduleNotifications).Wait(5000), "a failed reschedule holds up the next one");
+            Assert.Equal(new[] { Lang.Lang.laundryTitleNotification }, Notifications().Select(n => n.Title));
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Nortabex
         public static Tuple<double, string> MoneySparedInternational = new Tuple<double, string>(0.3, "€");
 
         public static HashSet<int> diaperChangeMilestones = new HashSet<int> { 100, 500, 1000, 2000, 3000, 4000, 5000 };
-        public static Color BackgroundTurquoiseNortabex = Color.FromRgba(0d, 156d, 179d, 0.08);
+        public static Color BackgroundTurquoiseNortabex = Color.FromRgba(0d, 156d / 255, 179d / 255, 0.08);
         public static Color BackgroundGreenNortabex = Color.FromRgb(167, 212, 193);
         public static Color BackgroundYellowNortabex = Color.FromRgb(245, 226, 153);
         public static Color BackgroundRedNortabex = Color.FromRgb(249, 201, 203);

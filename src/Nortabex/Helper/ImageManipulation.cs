@@ -29,8 +29,9 @@ namespace Nortabex.Helper
             else
             {
                 using (FileStream saveImage = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+                using (Stream imageStream = imageFile.GetStream())
                 {
-                    await imageFile.GetStream().CopyToAsync(saveImage);
+                    await imageStream.CopyToAsync(saveImage);
                 }
                 child.PathToImage = filePath;
                 await DatabaseService.ChildrenDatabase.SaveChildAsync(child);

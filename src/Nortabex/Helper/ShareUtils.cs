@@ -29,9 +29,9 @@ namespace Nortabex.Helper
         public static TapGestureRecognizer GetTapToshareRecoginzer(string textToShare, string fbUrl)
         {
             TapGestureRecognizer tapRecognizer = new TapGestureRecognizer();
-            tapRecognizer.Tapped += (s, e) =>
+            tapRecognizer.Tapped += async (s, e) =>
             {
-                ShareText(textToShare, fbUrl);
+                await ShareText(textToShare, fbUrl);
             };
             return tapRecognizer;
         }

@@ -22,6 +22,7 @@ namespace Nortabex
         private AvailablePeriods selectedPeriod { get; set; }
         public Button LastSelectedPeriodButton { get; set; }
         private int selectedChildId { get; set; } = -1;
+        private int statsLoad;
         private static readonly Xamarin.Forms.Color SelectedPeriodButtonColor = Constants.TurquoiseNortabex;
 
         public StatsPageWithPlot()
@@ -49,7 +50,7 @@ namespace Nortabex
             Device.BeginInvokeOnMainThread(() =>
             {
                 ChildPicker.ItemsSource = kidList;
-                ChildPicker.SelectedItem = 0;
+                ChildPicker.SelectedItem = kidList[0];
                 ChildPicker.ItemDisplayBinding =
                     new Binding("Name", stringFormat: null);
             });
@@ -119,6 +120,7 @@ namespace Nortabex
 
         private async void DisplayStats()
         {
+            int load = ++statsLoad;
             Device.BeginInvokeOnMainThread(() =>
             {
                 PlotContainer.Children.Clear();
@@ -137,6 +139,11 @@ namespace Nortabex
 
             Device.BeginInvokeOnMainThread(() =>
             {
+                if (load != statsLoad)
+                {
+                    return;
+                }
+
                 DiaperChangeLabel.Text = $"{totalDiaperChangeTask.Result}";
                 DiaperChangeLabel.IsVisible = true;
 

@@ -34,8 +34,7 @@ namespace Nortabex.XAML.ChildAndWashMachine
             if ((await ImageManipulation.LoadImageBytesAsync(child.PathToImage)).Length > 0)
             {
                 imageBytes = await ImageManipulation.LoadImageBytesAsync(child.PathToImage);
-                var stream = new MemoryStream(imageBytes);
-                ChildImage.Source = ImageSource.FromStream(() => stream);
+                ChildImage.Source = ImageSource.FromStream(() => new MemoryStream(imageBytes));
                 RemoveImageButton.IsVisible = true;
             }
             else
@@ -65,6 +64,11 @@ namespace Nortabex.XAML.ChildAndWashMachine
             DayIntervalLabel.Text = StringFormatter.FormatInterval(child.DayInterval, false);
             NightIntervalLabel.Text = StringFormatter.FormatInterval(child.NightInterval, false);
             PottyIntervalLabel.Text = StringFormatter.FormatInterval(child.PottyInterval, true);
+
+            if (activateDayTimer || activateNightTimer || activatePottyTimer)
+            {
+                return;
+            }
 
             foreach (var timer in await DatabaseService.DiaperTimersDatabase.GetActiveDiaperTimersAsync(child.ID))
             {

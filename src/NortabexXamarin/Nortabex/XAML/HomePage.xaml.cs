@@ -21,6 +21,8 @@ namespace Nortabex
 {
     public partial class HomePage : ContentPage
     {
+        bool reloadTimerStarted;
+
         public HomePage()
         {
             this.InitializeComponent();
@@ -47,6 +49,7 @@ namespace Nortabex
                     TipsSingleton.Instance.NewTipsAvailable = false;
                     Navigation.PushAsync(new TipsCategoriesPage());
                 };
+                this.NewTipsFrame.GestureRecognizers.Clear();
                 this.NewTipsFrame.GestureRecognizers.Add(tapGestureRecognizer);
             }
         }
@@ -121,6 +124,7 @@ namespace Nortabex
 
             if (washMachineTimer == null)
             {
+                WashMachineTimerMainTextLabel.IsVisible = false;
                 return;
             }
             
@@ -178,6 +182,11 @@ namespace Nortabex
             Indicator.IsRunning = false;
             Indicator.IsVisible = false;
 
+            if (reloadTimerStarted)
+            {
+                return;
+            }
+            reloadTimerStarted = true;
             Device.StartTimer(TimeSpan.FromSeconds(60),
  () => {
                     ReloadRemainingTime();

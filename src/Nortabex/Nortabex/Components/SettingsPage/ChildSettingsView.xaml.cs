@@ -29,9 +29,7 @@ namespace Nortabex.XAML.SettingsPage
             if ((await ImageManipulation.LoadImageBytesAsync(child.PathToImage)).Length != 0)
             {
                 byte[] bytes = await ImageManipulation.LoadImageBytesAsync(child.PathToImage);
-                MemoryStream stream = new MemoryStream(bytes);
-
-                ChildImage.Source = ImageSource.FromStream(() => { return stream; });
+                ChildImage.Source = ImageSource.FromStream(() => { return new MemoryStream(bytes); });
                 ChildImage.Aspect = Aspect.AspectFill;
                 ChildImage.HorizontalOptions = LayoutOptions.FillAndExpand;
                 ChildImage.VerticalOptions = LayoutOptions.FillAndExpand;

@@ -18,8 +18,12 @@ namespace Nortabex.XAML.Guides.Assets
 
             string resource = "Nortabex.XAML.Guides.Assets.GuideCategories" + Lang.Lang.guideCategoriesJSONSuffix + ".json";
 
-            System.IO.Stream stream = assembly.GetManifestResourceStream(resource);
-            string jsonContent = await new System.IO.StreamReader(stream).ReadToEndAsync();
+            string jsonContent;
+            using (System.IO.Stream stream = assembly.GetManifestResourceStream(resource))
+            using (var reader = new System.IO.StreamReader(stream))
+            {
+                jsonContent = await reader.ReadToEndAsync();
+            }
 
             RootGuideCategory = JsonConvert.DeserializeObject<GuideCategoryPOCO>(jsonContent);
 

@@ -39,8 +39,7 @@ namespace Nortabex.XAML.HomePage
             if (imageBytes.Length > 0)
             {
                 imageBytes = await ImageManipulation.LoadImageBytesAsync(child.PathToImage);
-                var stream = new System.IO.MemoryStream(imageBytes);
-                ChildImage.Source = ImageSource.FromStream(() => stream);
+                ChildImage.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(imageBytes));
             }
         }
 
