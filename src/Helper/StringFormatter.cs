@@ -40,8 +40,7 @@ namespace Nortabex.Helper
         public static string FormatTimeToAction(Child child, DiaperTimer diaperTimer)
         {
             string actionString;
-            var dif = (diaperTimer.Created.AddSeconds(diaperTimer.Periodicity) - DateTime.Now);
-            var diff = dif.TotalSeconds;
+            var diff = (diaperTimer.Created.AddSeconds(diaperTimer.Periodicity) - DateTime.Now).TotalSeconds;
             if (diff < 0)
             {
                 if (diaperTimer.TimerType == TypeOfTimer.potty)
@@ -70,8 +69,7 @@ namespace Nortabex.Helper
         public static string FormatTimeToLaundry(DateTime created, double interval, DateTime now)
         {
             string actionString;
-            var dif = (created.AddSeconds(interval) - now);
-            var diff = dif.TotalSeconds;
+            var diff = (created.AddSeconds(interval) - now).TotalSeconds;
             if (diff < 0)
             {
                 actionString = Lang.Lang.laundryFormatTimeBefore;

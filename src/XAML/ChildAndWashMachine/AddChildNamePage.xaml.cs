@@ -1,15 +1,13 @@
-using Xamarin.Forms.Xaml;
-
 namespace Nortabex.XAML.ChildAndWashMachine {
     using System;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     
     
-    public partial class AddChildNamePage : global::Xamarin.Forms.ContentPage {
+    public partial class AddChildNamePage : ContentPage {
         private readonly bool firstStart;
         
-        private global::Plugin.Media.Abstractions.MediaFile imageFile;
+        private Plugin.Media.Abstractions.MediaFile imageFile;
         
         public AddChildNamePage(bool firstStart = false) {
             this.InitializeComponent();
@@ -62,11 +60,9 @@ namespace Nortabex.XAML.ChildAndWashMachine {
                     return;
                 }
 
-                var file = await Plugin.Media.CrossMedia.Current.PickPhotoAsync(
+                imageFile = await Plugin.Media.CrossMedia.Current.PickPhotoAsync(
                     new Plugin.Media.Abstractions.PickMediaOptions { SaveMetaData = true }
                 );
-
-                imageFile = file;
 
                 if (imageFile == null)
                 {

@@ -11,9 +11,9 @@ namespace Nortabex.XAML.ChildAndWashMachine
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddChildTimersPage : ContentPage
     {
-        double dayInterval = 2 * 3600 + 30 * 60;
-        double nightInterval = 6 * 3600;
-        double pottyInterval = 40 * 60;
+        double dayInterval = Constants.BaseDayInterval;
+        double nightInterval = Constants.BaseNightInterval;
+        double pottyInterval = Constants.BasePottyInterval;
 
         Child child;
 

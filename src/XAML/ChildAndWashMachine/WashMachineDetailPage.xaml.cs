@@ -95,7 +95,7 @@ namespace Nortabex.XAML.ChildAndWashMachine
 
         async void DeleteClicked(object sender, EventArgs e)
         {
-            var button = ((Button)sender);
+            var button = (Button)sender;
             button.IsEnabled = false;
 
             bool answer = await DisplayAlert(Lang.Lang.deleteWarningTitleWashMachineDetailPage, Lang.Lang.deleteWarningMessageWashMachineDetailPage, Lang.Lang.removeWarningYesButtonChildDetailPage, Lang.Lang.removeWarningNoButtonChildDetailPage);

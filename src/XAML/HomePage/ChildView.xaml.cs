@@ -65,8 +65,8 @@ namespace Nortabex.XAML.HomePage
 
         async void LoadAndDisplayTimers()
         {
-            var timerss = await DiaperTimersDatabase.GetActiveDiaperTimersAsync(child.ID);
-            foreach (var timer in timerss)
+            var timers = await DiaperTimersDatabase.GetActiveDiaperTimersAsync(child.ID);
+            foreach (var timer in timers)
             {
                 DisplayTimer(timer);
                 InitPicker(timer);
@@ -179,7 +179,7 @@ namespace Nortabex.XAML.HomePage
                 toDelay = 0;
             if (toDelay > 60)
                 toDelay = 60;
-            doneTimer.Periodicity = (doneTimer.Periodicity + (toDelay * 60));
+            doneTimer.Periodicity = doneTimer.Periodicity + toDelay * 60;
             await doneTimer.SaveTimer();
             DisplayTimer(doneTimer);
         }

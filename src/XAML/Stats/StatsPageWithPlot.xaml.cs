@@ -34,7 +34,6 @@ namespace Nortabex
 
             BindingContext = this;
 
-            DefaultPeriodButton.BackgroundColor = Color.White;
             DefaultPeriodButton.BackgroundColor = SelectedPeriodButtonColor;
         }
 
@@ -70,8 +69,7 @@ namespace Nortabex
                 case AvailablePeriods.Year:
                     return new DateTime(today.Year, 1, 1);
                 case AvailablePeriods.Alltime:
-                    var temp = DateTime.MinValue;
-                    return temp.AddMilliseconds(1);
+                    return DateTime.MinValue.AddMilliseconds(1);
                 default:
                     return DateTime.Now.AddDays(-1);
             }
@@ -227,7 +225,7 @@ namespace Nortabex
                     plot = AlltimePlot.GetLinePlot(Lang.Lang.allTimePeriodPlotTitle, selectedChildId);
                     break;
             }
-            return (plot);
+            return plot;
         }
     }
 }

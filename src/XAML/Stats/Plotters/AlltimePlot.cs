@@ -38,7 +38,7 @@ namespace Nortabex.XAML.Stats.Plotters
 
         private static PlotModel LineModelFromData(IReadOnlyCollection<(System.DateTime, int)> data, string title)
         {
-            var plotModel = new PlotModel{Title = title}; 
+            var plotModel = new PlotModel(); 
             if (title != null) plotModel.Title = title;
             plotModel.Series.Add(new LineSeries
             {
